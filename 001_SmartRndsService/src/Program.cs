@@ -9,6 +9,9 @@ namespace SmartRnds.Service
         /// </summary>
         static void Main()
         {
+#if DEBUG
+            new Service1().Debug();
+#else
             ServiceBase[] ServicesToRun;
 
             ServicesToRun = new ServiceBase[] 
@@ -16,6 +19,7 @@ namespace SmartRnds.Service
 				new Service1() 
 			};
             ServiceBase.Run(ServicesToRun);
+#endif
         }
     }
 }

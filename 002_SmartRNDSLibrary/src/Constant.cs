@@ -15,6 +15,8 @@ namespace SmartRNDS.Library
 
         public static string QueryLwlBundleId = "SELECT lwl_osm_serie,lwl_osm_num,lwl_smm_num from lwl where lwl_num_origem = '{0}'";
 
+        public static string QueryInsertRnds = "INSERT INTO rnds_rcl (rnds_r_pac,rnds_r_tpcod,rnds_r_cod,rnds_r_dthr,rnds_r_dsc,rnds_r_atr,rnds_r_dthr_envio,rnds_r_bundlekey) VALUES ({0},'{1}',{2},{3},{4},{5},{6},'{7}')";
+
         public static string QueryUpdateRndsRetrievebundle = "UPDATE rnds_rcl set rnds_r_dthr_retrievebundle ={0}  where rnds_r_bundlekey ='{1}'";
         public static string QueryUpdateRndsResponse = "UPDATE rnds_rcl set rnds_r_integrated ='{0}', rnds_r_dthr_retorno={1}  where rnds_r_bundlekey ='{2}'";
 
