@@ -63,7 +63,7 @@ namespace SmartRNDS.Library
         }
 
         /// <summary>
-        /// Cláusula que limita as linhas da consulta no dialeto do banco: TOP no SQL Server, ROWNUM no Oracle
+        /// Cláusula que limita as linhas no dialeto do banco: ROWNUM no Oracle; vazia para "SQL" (TOP), que a biblioteca não usa
         /// </summary>
         public string TopQuery(string banco, int quantidade)
         {
