@@ -91,7 +91,7 @@ namespace SmartRNDS.Library.Dados
 
 							da.Dispose();
 
-							oRet = Totrec > 0 ? true : false;
+							oRet = Totrec > 0;
 
 							break;
 						}
@@ -109,7 +109,7 @@ namespace SmartRNDS.Library.Dados
 
 							da.Dispose();
 
-							oRet = Totrec > 0 ? true : false;
+							oRet = Totrec > 0;
 							break;
 						}
 					case DataBase.eSQLCommandType.eDelete:
@@ -126,7 +126,7 @@ namespace SmartRNDS.Library.Dados
 
 							da.Dispose();
 
-							oRet = Totrec > 0 ? true : false;
+							oRet = Totrec > 0;
 
 							break;
 						}
@@ -136,7 +136,7 @@ namespace SmartRNDS.Library.Dados
 			}
 			catch (Exception e)
 			{
-				Util.Instance.GravarLog(string.Empty, "Erro:", e.Message.ToString());
+				Util.Instance.GravarLog(string.Empty, "Erro:", e.Message);
 				Util.Instance.GravarLog(string.Empty, string.Empty, pCommand);
 				if (eCommandType == eSQLCommandType.eSelect)
 				{
